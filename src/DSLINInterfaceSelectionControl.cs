@@ -271,7 +271,7 @@ namespace torneTec.PlatformObjects.LIN
                         PmLINOfflineConfiguration actOffline = actNode.Tag as PmLINOfflineConfiguration;
 
                         // Any node under the vendor that carries an offline-configuration tag
-                        // counts as the match. The stored identifier and index are not compared,
+                        // counts as the match. The stored user and channel identifiers are not compared,
                         // since each vendor builds only one offline node.
                         if (actOffline != null)
                         {
@@ -283,7 +283,7 @@ namespace torneTec.PlatformObjects.LIN
                     if (offlineNode == null)
                     {
                         iconIndex = GetOfflineConfigutationIconIndex();
-                        offlineNode = vendorNode.Nodes.Add(new object[] { PmLINOfflineConfiguration.GetStringRepresentation(currentSelectoion.Channel.InterfaceSerialNumber, currentSelectoion.Channel.ChannelIndex) });
+                        offlineNode = vendorNode.Nodes.Add(new object[] { PmLINOfflineConfiguration.GetStringRepresentation(currentSelectoion.Channel.InterfaceSerialNumber, currentSelectoion.Channel.ChannelIdentifier) });
                         offlineNode.ImageIndex = iconIndex;
                         offlineNode.ShowCheckBox = true;
                         // The tag is the stored selection, not a hardware object.
@@ -348,9 +348,9 @@ namespace torneTec.PlatformObjects.LIN
                     {
                         PmLINChannel actChannel = actNode.Tag as PmLINChannel;
 
-                        // The stored channel index is compared with the ControllerIndex of each
+                        // The stored channel identifier is compared with the ControllerIdentifier of each
                         // channel under the matched interface.
-                        if ((actChannel != null) && (actChannel.ControllerIndex == currentSelectoion.Channel.ChannelIndex))
+                        if ((actChannel != null) && (actChannel.ControllerIdentifier == currentSelectoion.Channel.ChannelIdentifier))
                         {
                             channelNode = actNode;
                             break;  // further checks are not neccessary
@@ -360,7 +360,7 @@ namespace torneTec.PlatformObjects.LIN
                     if (channelNode == null)
                     {
                         iconIndex = GetChannelIconIndex();
-                        channelNode = interfaceNode.Nodes.Add(new object[] { PmLINChannel.GetStringRepresentation(currentSelectoion.Channel.ChannelIndex) });
+                        channelNode = interfaceNode.Nodes.Add(new object[] { PmLINChannel.GetStringRepresentation(currentSelectoion.Channel.ChannelIdentifier) });
                         channelNode.ImageIndex = iconIndex;
                         channelNode.ShowCheckBox = true;
                         // As with the placeholder offline node, the tag keeps the stored identity
@@ -446,7 +446,7 @@ namespace torneTec.PlatformObjects.LIN
 
                         CurrentSelection.Channel.VendorName = channel.GetInterface().GetVendor().Name;
                         CurrentSelection.Channel.InterfaceName = channel.GetInterface().Name;
-                        CurrentSelection.Channel.ChannelIndex = channel.ControllerIndex;
+                        CurrentSelection.Channel.ChannelIdentifier = channel.ControllerIdentifier;
                         CurrentSelection.Channel.InterfaceSerialNumber = channel.GetInterface().SerialNumber;
 
                         bResult = true;
@@ -461,7 +461,7 @@ namespace torneTec.PlatformObjects.LIN
                         //creation of LINSelectedChannelIdentity
 
                         CurrentSelection.Channel.VendorName = offline.GetVendor().Name;
-                        CurrentSelection.Channel.ChannelIndex = offline.ControllerIndex;
+                        CurrentSelection.Channel.ChannelIdentifier = offline.ControllerIdentifier;
                         CurrentSelection.Channel.InterfaceSerialNumber = offline.UserIdentifier;
 
                         bResult = true;
@@ -477,7 +477,7 @@ namespace torneTec.PlatformObjects.LIN
 
                         CurrentSelection.Channel.VendorName = selected.Channel.VendorName;
                         CurrentSelection.Channel.InterfaceName = selected.Channel.InterfaceName;
-                        CurrentSelection.Channel.ChannelIndex = selected.Channel.ChannelIndex;
+                        CurrentSelection.Channel.ChannelIdentifier = selected.Channel.ChannelIdentifier;
                         CurrentSelection.Channel.InterfaceSerialNumber = selected.Channel.InterfaceSerialNumber;
 
                         bResult = true;
@@ -644,7 +644,7 @@ namespace torneTec.PlatformObjects.LIN
                     if (DialogResult.OK == result)
                     {
                         offline.SetUserIdentifier(dlg.UserID.Trim());
-                        offline.SetChannelIndex(dlg.ChannelIndex);
+                        offline.SetChannelIdentifier(dlg.ChannelIndex.ToString());
                         e.Node.Cells[0].Value = offline.ToString();
                     }
                     else
@@ -686,7 +686,7 @@ namespace torneTec.PlatformObjects.LIN
                         if (DialogResult.OK == result)
                         {
                             offline.SetUserIdentifier(dlg.UserID.Trim());
-                            offline.SetChannelIndex(dlg.ChannelIndex);
+                            offline.SetChannelIdentifier(dlg.ChannelIndex.ToString());
                             node.Cells[0].Value = offline.ToString();
                         }
                     }

@@ -6,13 +6,9 @@ using System.Runtime;
 using System.Runtime.InteropServices;
 using torneTec.Common.Automation;
 using torneTec.PlatformManagement.Automation;
-using torneTec.PlatformManagement.AutomationLicensing;
 using torneTec.PlatformObjects.Common;
 using torneTec.PlatformObjects.Common.Resources;
 using torneTec.PlatformObjects.Controls.InterfaceSelectionControl.BaseImplementation;
-using torneTec.PlatformObjects.Controls.InterfaceSelectionControl.Interfaces;
-using torneTec.PlatformManagement.PlatformObjects;
-using CnGlobalDefs;
 using DSPACEPMI::torneTec.InterfaceDefinitions.CDNGPlatformManagement.HardwareInterface;
 using torneTec.ControlDesk.Devices.LIN;
 using torneTec.PlatformObjects.CAN.Resources;
@@ -389,7 +385,7 @@ namespace torneTec.PlatformObjects.LIN
         // The device fills both arrays through ref; a null IP filter is passed as an empty string
         // so the call always receives a string. A nonzero return code is handed to HandleStack and
         // the lists stay empty, so the deletion step that follows removes every vendor.
-        Int32 returnCode = (this.GetPlatform().Device as Devices.LIN.ILinPlatformBase).LINPlatformBase_GetAvailableChannels(ref availableVendorNames, ref availableChannelsObject, optionalSearchAttribute_IpAddress ?? string.Empty);
+        Int32 returnCode = (this.GetPlatform().Device as ILinPlatformBase).LINPlatformBase_GetAvailableChannels(ref availableVendorNames, ref availableChannelsObject, optionalSearchAttribute_IpAddress ?? string.Empty);
 
         if (returnCode != 0)
         {

@@ -6,7 +6,6 @@ using torneTec.Common.Automation;
 using torneTec.PlatformManagement.Automation;
 using torneTec.PlatformObjects.Controls.InterfaceSelectionControl.BaseImplementation;
 
-using ControlDeskInterfaces;
 
 using torneTec.PlatformObjects.LIN.Properties;
 

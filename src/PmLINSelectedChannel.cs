@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using torneTec.Common.Automation;
 using torneTec.PlatformManagement.Automation;
 
-using ControlDeskInterfaces;
 
 
 namespace torneTec.PlatformObjects.LIN

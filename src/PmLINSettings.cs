@@ -7,15 +7,12 @@ using System.Windows.Forms.Design;
 using System.Globalization;
 using System.Drawing.Design;
 using torneTec.Common.Automation;
-using torneTec.DataAccess.Primitives;
 using torneTec.PlatformManagement.Automation;
-using torneTec.PlatformObjects.Platform;
 using torneTec.PlatformObjects.Common;
 using torneTec.PlatformObjects.Common.Resources;
 using torneTec.PlatformObjects.LIN.Properties;
 using torneTec.Visualization;
 using torneTec.Visualization.PropertyGrid;
-using torneTec.Visualization.Controls;
 using System.Runtime.InteropServices;
 
 namespace torneTec.PlatformObjects.LIN

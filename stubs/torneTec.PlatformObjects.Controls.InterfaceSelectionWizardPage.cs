@@ -9,6 +9,7 @@ namespace torneTec.PlatformObjects.Controls.InterfaceSelectionWizardPage
     {
         private readonly CheckBox automaticAssignment = new CheckBox();
         private readonly TreeView tree = new TreeView();
+        private InterfaceSelectionChannel chosenChannel;
 
         public InterfaceSelectionWizardPage(InterfaceSelectionRoot interfaceSelection)
         {
@@ -18,6 +19,7 @@ namespace torneTec.PlatformObjects.Controls.InterfaceSelectionWizardPage
             automaticAssignment.CheckedChanged += (sender, e) => tree.Enabled = !automaticAssignment.Checked;
             tree.Dock = DockStyle.Fill;
             tree.HideSelection = false;
+            tree.AfterSelect += (sender, e) => chosenChannel = e.Node.Tag as InterfaceSelectionChannel;
             Controls.Add(tree);
             Controls.Add(automaticAssignment);
             Size = new System.Drawing.Size(400, 300);
@@ -60,10 +62,9 @@ namespace torneTec.PlatformObjects.Controls.InterfaceSelectionWizardPage
                 InterfaceSelection.AutomaticAssignment = true;
                 return;
             }
-            InterfaceSelectionChannel channel = tree.SelectedNode == null ? null : tree.SelectedNode.Tag as InterfaceSelectionChannel;
-            if (channel != null)
+            if (chosenChannel != null)
             {
-                channel.Select();
+                chosenChannel.Select();
             }
         }
     }

@@ -36,6 +36,10 @@ namespace torneTec.PlatformObjects.UITypeEditors
                 if (service.ShowDialog(form) == DialogResult.OK)
                 {
                     page.Apply();
+                    if (context != null)
+                    {
+                        context.OnComponentChanged();
+                    }
                 }
             }
             return value;

@@ -122,7 +122,8 @@ namespace LINMonitoring.Tests
         {
             Host.OnAutomationThread(() =>
             {
-                IPmLINInterfaceSelection selection = ((IPmLINMonitoringPlatform)Host.Create()).InterfaceSelection;
+                IPmLINMonitoringPlatform automation = Host.Create();
+                IPmLINInterfaceSelection selection = automation.InterfaceSelection;
                 IPmLINInterfaces interfaces = selection.Vendors.Item(0).AvailableInterfaces;
                 IPmLINChannels channels = interfaces.Item(0).Channels;
 
@@ -135,6 +136,10 @@ namespace LINMonitoring.Tests
                 Assert.Throws<ArgumentException>(() => channels.Item(null));
                 Assert.Throws<ArgumentException>(() => channels.ItemByControllerIdentifier("7"));
                 Assert.Throws<ArgumentException>(() => channels.ItemByControllerIndex(7));
+                IPmLINChecksumConfiguration checksums = automation.LINSettings.ChecksumCalculation;
+                Assert.Throws<ArgumentException>(() => checksums.Item("NoSuchFrame"));
+                Assert.Throws<ArgumentException>(() => checksums.Item(3));
+                Assert.Throws<ArgumentException>(() => checksums.Item(new object()));
             });
         }
     }

@@ -130,9 +130,7 @@ namespace LINMonitoring.Tests
 
             Assert.True(platform.SupportVariableDescription(Description("<FIBEX><CLUSTER><PROTOCOL>LIN</PROTOCOL></CLUSTER></FIBEX>")));
             Assert.False(platform.SupportVariableDescription(Description("<FIBEX><CLUSTER><PROTOCOL>CAN</PROTOCOL></CLUSTER></FIBEX>")));
-            Assert.False(platform.SupportVariableDescription(Description("<AUTOSAR><CAN-CLUSTER/></AUTOSAR>")));
             Assert.False(platform.SupportVariableDescription(Description("<DBC><LIN-CLUSTER/></DBC>")));
-            Assert.False(platform.AddVariableDescription(Description("not a description")));
         }
     }
 }

@@ -157,18 +157,5 @@ namespace LINMonitoring.Tests
             Assert.Throws<COMException>(() => motor.ChecksumType = LINChecksumType.Classic);
             Assert.Equal(LINChecksumType.Enhanced, motor.ChecksumType);
         }
-
-        [Fact]
-        public void ChecksumConfigurationItemRefusesUnknownNamesAndPositions()
-        {
-            Host.OnAutomationThread(() =>
-            {
-                IPmLINChecksumConfiguration configuration = ((IPmLINMonitoringPlatform)Host.Create()).LINSettings.ChecksumCalculation;
-
-                Assert.Throws<ArgumentException>(() => configuration.Item("NoSuchFrame"));
-                Assert.Throws<ArgumentException>(() => configuration.Item(3));
-                Assert.Throws<ArgumentException>(() => configuration.Item(new object()));
-            });
-        }
     }
 }

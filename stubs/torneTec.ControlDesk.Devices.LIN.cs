@@ -28,7 +28,7 @@ namespace torneTec.ControlDesk.Devices.LIN
         private const string SearchAttributesProperty = "LINInterface_SearchAttributes_IpAddresses";
 
         private readonly List<string> vendors = new List<string>();
-        private readonly List<string[]> channels = new List<string[]>();
+        private readonly List<KeyValuePair<object[], string>> channels = new List<KeyValuePair<object[], string>>();
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
         private int errorCode;
 
@@ -52,8 +52,8 @@ namespace torneTec.ControlDesk.Devices.LIN
                         device.vendors.Add(fields[1]);
                         break;
                     case "channel" when (fields.Length == 6 || fields.Length == 7) && device.vendors.Contains(fields[1]):
-                        uint.Parse(fields[5], CultureInfo.InvariantCulture);
-                        device.channels.Add(fields.Skip(1).ToArray());
+                        object[] channel = { fields[1], fields[2], fields[3], fields[4], uint.Parse(fields[5], CultureInfo.InvariantCulture) };
+                        device.channels.Add(new KeyValuePair<object[], string>(channel, fields.Length == 7 ? fields[6] : null));
                         break;
                     case "property" when fields.Length == 3:
                         device.properties[fields[1]] = ParseValue(fields[2]);
@@ -124,8 +124,8 @@ namespace torneTec.ControlDesk.Devices.LIN
             string[] searched = (search ?? string.Empty).Split('|').Select(a => a.Trim()).ToArray();
             availableVendorNames = vendors.ToArray();
             availableChannels = channels
-                .Where(c => c.Length < 6 || searched.Contains(c[5]))
-                .Select(c => (object)new object[] { c[0], c[1], c[2], c[3], uint.Parse(c[4], CultureInfo.InvariantCulture) })
+                .Where(c => c.Value == null || searched.Contains(c.Value))
+                .Select(c => (object)c.Key.Clone())
                 .ToArray();
             return 0;
         }

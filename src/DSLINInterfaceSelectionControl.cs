@@ -300,10 +300,10 @@ namespace torneTec.PlatformObjects.LIN
                     offlineNode.Checked = true;
 
                     // checkedNode is not assigned in this method; it is set by the AfterCheck
-                    // handler, so setting Checked on the line above must raise AfterCheck before
-                    // this line reads checkedNode.Cells[0]. Reordering these steps, or checking a
-                    // node that was already checked, can leave checkedNode null here.
-                    interfaceSelectionTree.CurrentCell = checkedNode.Cells[0];
+                    // handler when setting Checked on the line above takes effect. A cancelled
+                    // offline prompt leaves the node unchecked and checkedNode null, and the tree
+                    // is shown with no current cell.
+                    interfaceSelectionTree.CurrentCell = checkedNode?.Cells[0];
                 }
                 else
                 {

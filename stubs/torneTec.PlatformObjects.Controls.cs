@@ -28,12 +28,23 @@ namespace torneTec.PlatformObjects.Controls
             layout.Controls.Add(ok);
             layout.Controls.Add(cancel);
             Controls.Add(layout);
+            // The dialog gives no offline configuration back without a user ID.
+            ok.Enabled = userId.Text.Trim().Length != 0;
+            userId.TextChanged += (sender, e) => ok.Enabled = userId.Text.Trim().Length != 0;
             AcceptButton = ok;
             CancelButton = cancel;
         }
 
         public string UserID { get { return userId.Text; } }
 
-        public int ChannelIndex { get { return (int)channelIndex.Value; } }
+        /// <summary>The number shown in the box: Mono takes typed text into Value only when it validates it.</summary>
+        public int ChannelIndex
+        {
+            get
+            {
+                decimal shown;
+                return decimal.TryParse(channelIndex.Text, out shown) && shown >= channelIndex.Minimum && shown <= channelIndex.Maximum ? (int)shown : (int)channelIndex.Value;
+            }
+        }
     }
 }

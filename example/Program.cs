@@ -36,6 +36,7 @@ namespace LINMonitoringExample
                 return 1;
             }
 
+            torneTec.Visualization.PropertyGrid.PropertyGridLists.Register(typeof(LINMonitoringPlatform).Assembly);
             Application.EnableVisualStyles();
             // Alphabetical: Mono's categorized grid drops a property named like its category ("LIN settings").
             PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, PropertySort = PropertySort.Alphabetical, SelectedObject = platform };

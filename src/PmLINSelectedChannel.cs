@@ -108,9 +108,8 @@ namespace torneTec.PlatformObjects.LIN
 				|| !selectedChannelIdentity.AutomaticAssignment
 				)
 			{
-				// The offline configuration is used only while connected. When disconnected, the
-				// hardware channel path runs even for an offline selection.
-				if ((ConnectionState.eCONNECTION_CONNECTED == platform.ConnectionState) && selectedChannelIdentity.OfflineConfiguration)
+				// An offline selection gives the offline configuration, connected or not.
+				if (selectedChannelIdentity.OfflineConfiguration)
 				{
 					// Try to get offline configuration from interface selection
 					PmLINInterfaceVendor vendor = linInterfaceSelection.GetVendor(selectedChannelIdentity.Channel.VendorName);
@@ -182,8 +181,8 @@ namespace torneTec.PlatformObjects.LIN
 		{
             get 
             {
-                // Update runs on each read. The result is null unless the device is connected and
-                // the stored selection is an offline one.
+                // Update runs on each read. The result is null unless the stored selection is an
+                // offline one.
                 this.Update();
                 return offlineConfiguration; 
             }

@@ -79,6 +79,8 @@ namespace LINMonitoring.Tests
             Assert.Equal("Offline configuration (bench-2, LIN 3)", offline.ToString());
             Assert.Equal(1, device.Property("LINInterface_OfflineConfiguration"));
             Assert.Equal("Offline configuration (Kvaser, bench-2, LIN 3)", platform.InterfaceSelection.ToString());
+            Assert.Same(offline, platform.InterfaceSelection.SelectedChannel.OfflineConfiguration);
+            Assert.Null(platform.InterfaceSelection.SelectedChannel.Channel);
             Assert.Throws<ArgumentException>(() => offline.Select("bench-2", " "));
         }
 

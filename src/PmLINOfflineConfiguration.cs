@@ -343,11 +343,6 @@ namespace torneTec.PlatformObjects.LIN
             if (String.IsNullOrEmpty(localChannelIdentifier))
                 throw new ArgumentException();
 
-            // The fields are assigned before the write below, so they already hold the new values
-            // if that write fails.
-            this.userIdentifier = localUserIdentifier;
-            this.channelIdentifier = localChannelIdentifier;
-
             LINSelectedChannelIdentity selectedChannelIdentity = default(LINSelectedChannelIdentity);
             // LIN object properties saved in selected channel pseudo
             selectedChannelIdentity.AutomaticAssignment = false;
@@ -357,14 +352,18 @@ namespace torneTec.PlatformObjects.LIN
             selectedChannelIdentity.OfflineConfiguration = true;
             selectedChannelIdentity.Channel.VendorName = ((InterfaceSelectionVendor)vendor).Name;
             selectedChannelIdentity.Channel.InterfaceName = String.Empty;
-            selectedChannelIdentity.Channel.ChannelIdentifier = this.channelIdentifier;
-            selectedChannelIdentity.Channel.InterfaceSerialNumber = this.userIdentifier;
+            selectedChannelIdentity.Channel.ChannelIdentifier = localChannelIdentifier;
+            selectedChannelIdentity.Channel.InterfaceSerialNumber = localUserIdentifier;
             selectedChannelIdentity.Channel.ChannelCapabilities = 0;
 
             // A false result from the persisting call becomes a COMException with the shared
             // write-error text.
             if (!linInterfaceSelection.WriteSelectedChannel(selectedChannelIdentity))
                 throw new COMException(torneTec.PlatformObjects.Common.Resources.CommonResources.IDS_EXCEPT_PROP_WRITE_ERROR);
+
+            // The fields take the new values only once the write has succeeded.
+            this.userIdentifier = localUserIdentifier;
+            this.channelIdentifier = localChannelIdentifier;
 
             if (AutomationFlag.IsAutomated)
                 linInterfaceSelection.UpdateXGridProperty("InterfaceSelectionForPropertyGrid");

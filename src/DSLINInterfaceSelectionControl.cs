@@ -654,6 +654,7 @@ namespace torneTec.PlatformObjects.LIN
                         // while entering the values in the dialog.
                         e.Cancel = true;
                     }
+                    dlg.Dispose();
                 }
             }
         }
@@ -689,6 +690,7 @@ namespace torneTec.PlatformObjects.LIN
                             offline.SetChannelIdentifier(dlg.ChannelIndex.ToString());
                             node.Cells[0].Value = offline.ToString();
                         }
+                        dlg.Dispose();
                     }
                 }
             }

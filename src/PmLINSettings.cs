@@ -550,6 +550,11 @@ namespace torneTec.PlatformObjects.LIN
                                 checksumConfiguration.AddFrameChecksumConfiguration(new PmLINFrameChecksumConfiguration(this, frameName, frameID, checksumType));
                             }
                         }
+                        else
+                        {
+                            // A failed name read stops the loop and returns false as well.
+                            break;
+                        }
                     }
                     else
                     {
@@ -1095,18 +1100,15 @@ namespace torneTec.PlatformObjects.LIN
         /// <returns>Whether there is a difference or not.</returns>
         private bool IpAddressesChaned(string[] newIpAddressesArray)
         {
-            // A different count always means a change. With equal counts, only membership is
-            // compared, and order and duplicates are ignored. For example, ["a","a","b"] and
-            // ["a","b","b"] compare as equal.
+            // A different count always means a change. With equal counts, the addresses are
+            // compared position by position, so another order or other duplicates are a change.
             if (Count != newIpAddressesArray.Length)
             {
                 return true;
             }
-            foreach (DSLINSearchAttributesIpAddressListItem currentIpAddress in this)
+            for (int index = 0; index < Count; index++)
             {
-                if (Array.Exists<string>(newIpAddressesArray,
-                    delegate(string element) { return element.Equals(currentIpAddress.IpAddress); }
-                    ))
+                if (newIpAddressesArray[index].Equals(this[index].IpAddress))
                 {
                     continue;
                 }

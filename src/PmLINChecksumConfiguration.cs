@@ -202,14 +202,12 @@ namespace torneTec.PlatformObjects.LIN
             // The search name is trimmed and lowercased, but the stored names are only lowercased.
             // So " Frame1 " finds "frame1", while a stored "Frame1 " can never match. A null
             // frameName throws NullReferenceException.
-            string sName = frameName.Trim().ToLower();
+            string sName = frameName.Trim().ToLowerInvariant();
             bool result = false;
             index = -1;
             for (int i = 0; i < frameChecksumConfigurationCollection.Count; i++)
             {
-                // ToLower uses the current culture, so whether a mixed-case name matches can
-                // depend on the thread culture.
-                string sTempName = frameChecksumConfigurationCollection[i].FrameName.ToLower();
+                string sTempName = frameChecksumConfigurationCollection[i].FrameName.ToLowerInvariant();
                 if (sName == sTempName)
                 {
                     result = true;

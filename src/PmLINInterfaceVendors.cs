@@ -151,15 +151,13 @@ namespace torneTec.PlatformObjects.LIN
         /// </summary>
         private bool GetIndexByName(string vendorName, ref int index)
         {
-            // Lowercasing uses the current culture, so the result can depend on the machine's
-            // locale.
-            string name = vendorName.Trim().ToLower();
+            string name = vendorName.Trim().ToLowerInvariant();
             bool result = false;
             index = -1;
 
             for (int i = 0; i < vendorCollection.Count; i++)
             {
-                string tmpName = vendorCollection[i].Name.ToLower();
+                string tmpName = vendorCollection[i].Name.ToLowerInvariant();
 
                 // Matches exactly, or as a leading word: "acme" matches "Acme Tools" but not
                 // "AcmeTools". An empty or whitespace key matches only a vendor whose name starts

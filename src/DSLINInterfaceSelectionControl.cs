@@ -170,7 +170,7 @@ namespace torneTec.PlatformObjects.LIN
 
             // Retrieve vendor, interface etc informations
 
-            LINSelectedChannelIdentity currentSelectoion = InterfaceSelection.UpdateAvailableChannelsAndCurrentSelection();
+            LINSelectedChannelIdentity currentSelection = InterfaceSelection.UpdateAvailableChannelsAndCurrentSelection();
 
             int iconIndex = 0;
 
@@ -188,11 +188,11 @@ namespace torneTec.PlatformObjects.LIN
                 vendorNode.Tag = actVendor;
 
                 // The offline configuration node
-                iconIndex = GetOfflineConfigutationIconIndex();
-                Node offlineNode = vendorNode.Nodes.Add(new object[] { actVendor.GetOfflineCongifuration().ToString() });
+                iconIndex = GetOfflineConfigurationIconIndex();
+                Node offlineNode = vendorNode.Nodes.Add(new object[] { actVendor.GetOfflineConfiguration().ToString() });
                 offlineNode.ImageIndex = iconIndex;
                 offlineNode.ShowCheckBox = true;
-                offlineNode.Tag = actVendor.GetOfflineCongifuration();
+                offlineNode.Tag = actVendor.GetOfflineConfiguration();
 
                 // Add all interfaces and channels
                 // under the vendor node
@@ -221,7 +221,7 @@ namespace torneTec.PlatformObjects.LIN
             // Now set the checkbox and 
             // assign the focus and custom order
 
-            autoAssignCheckBox.Checked = currentSelectoion.AutomaticAssignment;
+            autoAssignCheckBox.Checked = currentSelection.AutomaticAssignment;
 
             // When automatic assignment is stored, the tree is left unchecked. The CheckedChanged
             // handler, which already ran when Checked was assigned, greys it out and disables it.
@@ -239,7 +239,7 @@ namespace torneTec.PlatformObjects.LIN
 
                     // Vendors are matched by name only. The first match wins, and when nothing
                     // matches, a greyed placeholder vendor is added below.
-                    if ((actVendor != null) && (actVendor.Name == currentSelectoion.Channel.VendorName))
+                    if ((actVendor != null) && (actVendor.Name == currentSelection.Channel.VendorName))
                     {
                         vendorNode = actNode;
                         break;  // further checks are not neccessary
@@ -248,8 +248,8 @@ namespace torneTec.PlatformObjects.LIN
 
                 if (vendorNode == null)
                 {
-                    iconIndex = GetVendorIconIndex(currentSelectoion.Channel.VendorName);
-                    vendorNode = interfaceSelectionTree.Nodes.Add(new object[] { PmLINInterfaceVendor.GetStringRepresentation(currentSelectoion.Channel.VendorName) });
+                    iconIndex = GetVendorIconIndex(currentSelection.Channel.VendorName);
+                    vendorNode = interfaceSelectionTree.Nodes.Add(new object[] { PmLINInterfaceVendor.GetStringRepresentation(currentSelection.Channel.VendorName) });
                     vendorNode.ImageIndex = iconIndex;
                     vendorNode.ShowCheckBox = false;
                     // A null tag keeps this placeholder vendor from matching any of the typed tag
@@ -260,7 +260,7 @@ namespace torneTec.PlatformObjects.LIN
                     MarkAsNotConnected(vendorNode);
                 }
 
-                if (currentSelectoion.OfflineConfiguration)
+                if (currentSelection.OfflineConfiguration)
                 {
                     // The offline configuration node
 
@@ -282,15 +282,15 @@ namespace torneTec.PlatformObjects.LIN
 
                     if (offlineNode == null)
                     {
-                        iconIndex = GetOfflineConfigutationIconIndex();
-                        offlineNode = vendorNode.Nodes.Add(new object[] { PmLINOfflineConfiguration.GetStringRepresentation(currentSelectoion.Channel.InterfaceSerialNumber, currentSelectoion.Channel.ChannelIdentifier) });
+                        iconIndex = GetOfflineConfigurationIconIndex();
+                        offlineNode = vendorNode.Nodes.Add(new object[] { PmLINOfflineConfiguration.GetStringRepresentation(currentSelection.Channel.InterfaceSerialNumber, currentSelection.Channel.ChannelIdentifier) });
                         offlineNode.ImageIndex = iconIndex;
                         offlineNode.ShowCheckBox = true;
                         // The tag is the stored selection, not a hardware object.
                         // GetSelectedChannel has a separate branch for this tag type that hands
                         // the saved values back unchanged, so the selection survives when the
                         // hardware is absent.
-                        offlineNode.Tag = currentSelectoion;
+                        offlineNode.Tag = currentSelection;
 
                         MarkAsNotConnected(offlineNode);
                     }
@@ -319,8 +319,8 @@ namespace torneTec.PlatformObjects.LIN
                         // type are kept apart. A selection whose serial number differs from every
                         // listed interface gets a greyed placeholder.
                         if ((actInterface != null) &&
-                            (actInterface.Name == currentSelectoion.Channel.InterfaceName) &&
-                            (actInterface.SerialNumber == currentSelectoion.Channel.InterfaceSerialNumber))
+                            (actInterface.Name == currentSelection.Channel.InterfaceName) &&
+                            (actInterface.SerialNumber == currentSelection.Channel.InterfaceSerialNumber))
                         {
                             interfaceNode = actNode;
                             break;  // further checks are not neccessary
@@ -329,8 +329,8 @@ namespace torneTec.PlatformObjects.LIN
 
                     if (interfaceNode == null)
                     {
-                        iconIndex = GetInterfaceIconIndex(currentSelectoion.Channel.InterfaceName);
-                        interfaceNode = vendorNode.Nodes.Add(new object[] { currentSelectoion.Channel.InterfaceName, currentSelectoion.Channel.InterfaceSerialNumber });
+                        iconIndex = GetInterfaceIconIndex(currentSelection.Channel.InterfaceName);
+                        interfaceNode = vendorNode.Nodes.Add(new object[] { currentSelection.Channel.InterfaceName, currentSelection.Channel.InterfaceSerialNumber });
                         interfaceNode.ImageIndex = iconIndex;
                         interfaceNode.ShowCheckBox = false;
                         // The tag is null and there is no checkbox for the same reason; only the
@@ -350,7 +350,7 @@ namespace torneTec.PlatformObjects.LIN
 
                         // The stored channel identifier is compared with the ControllerIdentifier of each
                         // channel under the matched interface.
-                        if ((actChannel != null) && (actChannel.ControllerIdentifier == currentSelectoion.Channel.ChannelIdentifier))
+                        if ((actChannel != null) && (actChannel.ControllerIdentifier == currentSelection.Channel.ChannelIdentifier))
                         {
                             channelNode = actNode;
                             break;  // further checks are not neccessary
@@ -360,13 +360,13 @@ namespace torneTec.PlatformObjects.LIN
                     if (channelNode == null)
                     {
                         iconIndex = GetChannelIconIndex();
-                        channelNode = interfaceNode.Nodes.Add(new object[] { PmLINChannel.GetStringRepresentation(currentSelectoion.Channel.ChannelIdentifier) });
+                        channelNode = interfaceNode.Nodes.Add(new object[] { PmLINChannel.GetStringRepresentation(currentSelection.Channel.ChannelIdentifier) });
                         channelNode.ImageIndex = iconIndex;
                         channelNode.ShowCheckBox = true;
                         // As with the placeholder offline node, the tag keeps the stored identity
                         // so that GetSelectedChannel can return the missing channel exactly as it
                         // was saved.
-                        channelNode.Tag = currentSelectoion;
+                        channelNode.Tag = currentSelection;
 
                         MarkAsNotConnected(channelNode);
                     }
@@ -591,7 +591,7 @@ namespace torneTec.PlatformObjects.LIN
         /// offline configuratation nodes.
         /// </summary>
         /// <returns>Index of the icon for the offline configuration node</returns>
-        private int GetOfflineConfigutationIconIndex()
+        private int GetOfflineConfigurationIconIndex()
         {
             return ICON_INTERFACE_OFFLINE_CONFIGURATION;
         }

@@ -270,7 +270,7 @@ namespace torneTec.PlatformObjects.LIN
     /// vendor and serial. Names are gathered first and deleted afterwards so the collections are
     /// not changed while being enumerated.
     /// </summary>
-    private void DeleteObsolateChannels(List<string> availableVendorNames, List<LINChannelIdentity> availableChannels)
+    private void DeleteObsoleteChannels(List<string> availableVendorNames, List<LINChannelIdentity> availableChannels)
     {
       PmLINInterfaceVendors existingVendors = GetAllVendors();
 
@@ -422,7 +422,7 @@ namespace torneTec.PlatformObjects.LIN
         }
 
         // delete obsolete entries
-        this.DeleteObsolateChannels(vendorNames, availableChannels);
+        this.DeleteObsoleteChannels(vendorNames, availableChannels);
 
         // write available channels to the structure 
         for (int vendorIdx = 0; vendorIdx < vendorNames.Count; vendorIdx++)
@@ -503,7 +503,7 @@ namespace torneTec.PlatformObjects.LIN
             if (vendor != null)
             {
               PmLINOfflineConfiguration offlineConfiguration
-                  = vendor.GetOfflineCongifuration();
+                  = vendor.GetOfflineConfiguration();
               offlineConfiguration.SetUserIdentifier(currentSelection.Channel.InterfaceSerialNumber);
               offlineConfiguration.SetChannelIdentifier(currentSelection.Channel.ChannelIdentifier);
             }

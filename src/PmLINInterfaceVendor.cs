@@ -177,7 +177,7 @@ namespace torneTec.PlatformObjects.LIN
         /// Returns the offline configuration information associated with the vendor.
         /// </summary>
         /// <returns>The offline configuration.</returns>
-        public PmLINOfflineConfiguration GetOfflineCongifuration()
+        public PmLINOfflineConfiguration GetOfflineConfiguration()
         {
             return offlineConfiguration;
         }

@@ -114,14 +114,14 @@ namespace torneTec.PlatformObjects.LIN
 					// Try to get offline configuration from interface selection
 					PmLINInterfaceVendor vendor = linInterfaceSelection.GetVendor(selectedChannelIdentity.Channel.VendorName);
 					if (vendor != null)
-						offlineConfiguration = vendor.GetOfflineCongifuration();
+						offlineConfiguration = vendor.GetOfflineConfiguration();
 
                     // Fail over to select configuration from selected channel pseudo
 					if (offlineConfiguration == null)
 					{
 						// Restore offline configuration
 						vendor = new PmLINInterfaceVendor(linInterfaceSelection, selectedChannelIdentity.Channel.VendorName);
-						offlineConfiguration = vendor.GetOfflineCongifuration();
+						offlineConfiguration = vendor.GetOfflineConfiguration();
 						offlineConfiguration.SetUserIdentifier(selectedChannelIdentity.Channel.InterfaceSerialNumber);
 						offlineConfiguration.SetChannelIdentifier(selectedChannelIdentity.Channel.ChannelIdentifier);
 					}

@@ -1098,7 +1098,7 @@ namespace torneTec.PlatformObjects.LIN
         /// </summary>
         /// <param name="newIpAddressesArray">New list content to compare with.</param>
         /// <returns>Whether there is a difference or not.</returns>
-        private bool IpAddressesChaned(string[] newIpAddressesArray)
+        private bool IpAddressesChanged(string[] newIpAddressesArray)
         {
             // A different count always means a change. With equal counts, the addresses are
             // compared position by position, so another order or other duplicates are a change.
@@ -1130,7 +1130,7 @@ namespace torneTec.PlatformObjects.LIN
 
             // The list is rebuilt only on a difference, so existing item objects survive reads
             // that bring no change.
-            if (IpAddressesChaned(ipAddresses))
+            if (IpAddressesChanged(ipAddresses))
             {
                 Clear();
                 foreach (string ipAddress in ipAddresses)

@@ -60,7 +60,7 @@ namespace torneTec.PlatformObjects
         /// </summary>
         public const int sortOrderInterfaceSelection = 28000;
 
-        private const string DevPropSearchAttributesApAddressesInherited = "LINInterface_SearchAttributes_IpAddresses_Inherited";
+        private const string DevPropSearchAttributesIpAddressesInherited = "LINInterface_SearchAttributes_IpAddresses_Inherited";
 
         private STAInvoker m_STAInvoker = new STAInvoker();
 
@@ -162,7 +162,7 @@ namespace torneTec.PlatformObjects
         public override string IPAddressPropertyName
         {
             // Inherited IP address lookups use this device property name.
-            get { return DevPropSearchAttributesApAddressesInherited; }
+            get { return DevPropSearchAttributesIpAddressesInherited; }
         }
 
         /// <summary>

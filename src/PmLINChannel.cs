@@ -28,17 +28,17 @@ namespace torneTec.PlatformObjects.LIN
         /// <summary>
         /// Creates a new PmLINChannel instance.
         /// </summary>
-        /// <param name="lINInterfaceSelection">The parent PmLINInterfaceSelection.</param>
+        /// <param name="linInterfaceSelection">The parent PmLINInterfaceSelection.</param>
         /// <param name="interface">The parent PmLINInterface.</param>
         /// <param name="channelIdentifier">Channel identifier.</param>
         /// <param name="channelCapabilities">Channel capabilities</param>
-        public PmLINChannel(PmLINInterfaceSelection lINInterfaceSelection,
+        public PmLINChannel(PmLINInterfaceSelection linInterfaceSelection,
             PmLINInterface @interface,
             String channelIdentifier, uint channelCapabilities)
         {
             // The selection and interface references are kept, not copied. Select and
             // ParentInterface depend on both being non-null.
-            this.linInterfaceSelection = lINInterfaceSelection;
+            this.linInterfaceSelection = linInterfaceSelection;
             this.@interface = @interface;
 
             this.channelIdentifier = channelIdentifier;

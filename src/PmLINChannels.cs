@@ -322,11 +322,11 @@ namespace torneTec.PlatformObjects.LIN
             {
                 // Delegate to perform the work in the STA thread.
                 STAInvoker.STACallWrapper<Automation.IPmLINChannel, object>
-                    del = delegate (object Inde)
+                    del = delegate (object index)
                     {
                         // This re-entry goes through the interface, not the class method, so on
                         // the STA thread it takes the else branch and sets the AutomationFlag.
-                        return ((Automation.IPmLINChannels)this).Item(Inde);
+                        return ((Automation.IPmLINChannels)this).Item(index);
                     };
                 // Invoke the work on the STA thread if necessary.
                 return m_STAInvoker.Call(del, Index);
@@ -354,9 +354,9 @@ namespace torneTec.PlatformObjects.LIN
             {
                 // Delegate to perform the work in the STA thread.
                 STAInvoker.STACallWrapper<Automation.IPmLINChannel, string>
-                    del = delegate (string ControllerIdentifie)
+                    del = delegate (string controllerIdentifier)
                     {
-                        return ((Automation.IPmLINChannels)this).ItemByControllerIdentifier(ControllerIdentifie);
+                        return ((Automation.IPmLINChannels)this).ItemByControllerIdentifier(controllerIdentifier);
                     };
                 // Invoke the work on the STA thread if necessary.
                 return m_STAInvoker.Call(del, ControllerIdentifier);
@@ -384,9 +384,9 @@ namespace torneTec.PlatformObjects.LIN
             {
                 // Delegate to perform the work in the STA thread.
                 STAInvoker.STACallWrapper<Automation.IPmLINChannel, int>
-                    del = delegate (int ControllerInde)
+                    del = delegate (int controllerIndex)
                     {
-                        return ((Automation.IPmLINChannels)this).ItemByControllerIndex(ControllerInde);
+                        return ((Automation.IPmLINChannels)this).ItemByControllerIndex(controllerIndex);
                     };
                 // Invoke the work on the STA thread if necessary.
                 return m_STAInvoker.Call(del, ControllerIndex);

@@ -77,9 +77,9 @@ namespace torneTec.PlatformObjects.LIN
             {
                 // Delegate to perform the work in the STA thread.
                 STAInvoker.STACallWrapper<bool, string>
-                    del = delegate (string FrameNamee)
+                    del = delegate (string frameName)
                     {
-                        return ((Automation.IPmLINChecksumConfiguration)this).Contains(FrameNamee);
+                        return ((Automation.IPmLINChecksumConfiguration)this).Contains(frameName);
                     };
                 // Invoke the work on the STA thread if necessary.
                 return m_STAInvoker.Call(del, FrameName);
@@ -132,9 +132,9 @@ namespace torneTec.PlatformObjects.LIN
             {
                 // Delegate to perform the work in the STA thread.
                 STAInvoker.STACallWrapper<Automation.IPmLINFrameChecksumConfiguration, object>
-                    del = delegate (object Inde)
+                    del = delegate (object index)
                     {
-                        return ((Automation.IPmLINChecksumConfiguration)this).Item(Inde);
+                        return ((Automation.IPmLINChecksumConfiguration)this).Item(index);
                     };
                 // Invoke the work on the STA thread if necessary.
                 return m_STAInvoker.Call(del, Index);

@@ -466,19 +466,19 @@ namespace torneTec.PlatformObjects.LIN
               vendorCounter[combinedInterfaceName]++;
             }
 
-            PmLINInterface lInInterface = vendor.GetInterface(availableChannelIdentity.InterfaceSerialNumber);
-            if (lInInterface == null)
+            PmLINInterface linInterface = vendor.GetInterface(availableChannelIdentity.InterfaceSerialNumber);
+            if (linInterface == null)
             {
               // The insert position is the number of distinct interfaces seen so far for this
               // vendor minus one, so interfaces are placed in the order the device reported them.
-              lInInterface = vendor.InsertInterface(availableChannelIdentity.InterfaceName, availableChannelIdentity.InterfaceSerialNumber, vendorInterfaceCombinations[vendorName].Count - 1);
+              linInterface = vendor.InsertInterface(availableChannelIdentity.InterfaceName, availableChannelIdentity.InterfaceSerialNumber, vendorInterfaceCombinations[vendorName].Count - 1);
             }
-            PmLINChannel channel = lInInterface.GetChannel(availableChannelIdentity.ChannelIdentifier);
+            PmLINChannel channel = linInterface.GetChannel(availableChannelIdentity.ChannelIdentifier);
 
 
             if (channel == null)
             {
-              channel = lInInterface.InsertChannel(availableChannelIdentity.ChannelIdentifier, availableChannelIdentity.ChannelCapabilities, vendorCounter[combinedInterfaceName]);
+              channel = linInterface.InsertChannel(availableChannelIdentity.ChannelIdentifier, availableChannelIdentity.ChannelCapabilities, vendorCounter[combinedInterfaceName]);
             }
           }
         }

@@ -45,19 +45,19 @@ namespace torneTec.PlatformObjects.LIN
             }
         }
 
-        bool IPmLINInterfaces.Contains(string UserIdentifer)
+        bool IPmLINInterfaces.Contains(string SerialNumber)
         {
             if (m_STAInvoker.InvokeRequired)
             {
                 STAInvoker.STACallWrapper<bool, string> wrapper = (STAInvoker.STACallWrapper<bool, string>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<bool, string>), this, "torneTec.PlatformManagement.Automation.IPmLINInterfaces.Contains");
                 // The argument is passed unchanged to the re-invoked member on the STA thread.
-                return m_STAInvoker.Call<bool, string>(wrapper, UserIdentifer);
+                return m_STAInvoker.Call<bool, string>(wrapper, SerialNumber);
             }
 
             using (new AutomationFlag(true))
             {
                 // Automation lookups match by serial number, not by interface name.
-                return Contains(UserIdentifer);
+                return Contains(SerialNumber);
             }
         }
 

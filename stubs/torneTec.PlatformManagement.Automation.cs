@@ -62,7 +62,7 @@ namespace torneTec.PlatformManagement.Automation
     public interface IPmLINInterfaces
     {
         int Count { get; }
-        bool Contains(string UserIdentifer);
+        bool Contains(string SerialNumber);
         IEnumerator GetEnumerator();
         IPmLINInterface Item(object Index);
     }

@@ -384,12 +384,12 @@ namespace torneTec.PlatformObjects.LIN
         }
 
         /// <summary>
-        /// Marks the <paramref name="Node"/> as not connected
+        /// Marks the <paramref name="node"/> as not connected
         /// </summary>
-        /// <param name="Node">Tree node to mark as not connected</param>
-        private void MarkAsNotConnected(Node Node)
+        /// <param name="node">Tree node to mark as not connected</param>
+        private void MarkAsNotConnected(Node node)
         {
-            Font actFont = Node.DefaultCellStyle.Font;
+            Font actFont = node.DefaultCellStyle.Font;
             
             if (actFont == null)
             {
@@ -399,8 +399,8 @@ namespace torneTec.PlatformObjects.LIN
             // The italic style is combined with the current style, so an existing bold or
             // underline is kept. When the node has no font of its own, the tree's font is used as
             // the base.
-            Node.DefaultCellStyle.Font = new Font(actFont, FontStyle.Italic | actFont.Style);
-            Node.DefaultCellStyle.ForeColor = SystemColors.GrayText;
+            node.DefaultCellStyle.Font = new Font(actFont, FontStyle.Italic | actFont.Style);
+            node.DefaultCellStyle.ForeColor = SystemColors.GrayText;
         }
 
         /// <summary>

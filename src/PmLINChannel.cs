@@ -148,14 +148,14 @@ namespace torneTec.PlatformObjects.LIN
         {
             // This fails early if the platform is not yet available, before any selection data is
             // built.
-            DeviceExtensionBase ifsControl = linInterfaceSelection.GetPlatform();
-            if (ifsControl == null)
+            DeviceExtensionBase platform = linInterfaceSelection.GetPlatform();
+            if (platform == null)
             {
                 throw new System.NullReferenceException();
             }
             // Runs before anything is written, so a connected device stops the selection and
             // leaves the stored selection as it was.
-            ifsControl.CheckDeviceStateDisconnected();
+            platform.CheckDeviceStateDisconnected();
 
             LINSelectedChannelIdentity selectedChannel = new LINSelectedChannelIdentity();
 

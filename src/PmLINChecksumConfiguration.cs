@@ -300,12 +300,12 @@ namespace torneTec.PlatformObjects.LIN
             if (System.TypeCode.String == Convert.GetTypeCode(index))
             {
                 // index is the name of an object.
-                string idx = (string)index;
-                int cnt = 0;
+                string frameName = (string)index;
+                int arrayIndex = 0;
 
-                if (GetIndexByName(idx, ref cnt))
+                if (GetIndexByName(frameName, ref arrayIndex))
                 {
-                    return this.frameChecksumConfigurationCollection[cnt];
+                    return this.frameChecksumConfigurationCollection[arrayIndex];
                 }
 
                 throw new ArgumentException();

@@ -313,9 +313,9 @@ namespace torneTec.PlatformObjects.LIN
               interfacesToDelete.Add(interf.SerialNumber);
           }
         }
-        foreach (string userIdentifier in interfacesToDelete)
+        foreach (string serialNumber in interfacesToDelete)
         {
-          vendor.DeleteInterface(userIdentifier);
+          vendor.DeleteInterface(serialNumber);
         }
 
 
@@ -403,19 +403,19 @@ namespace torneTec.PlatformObjects.LIN
               // Each entry must be an object array with at least five elements in the order
               // vendor, interface name, serial number, channel identifier, capabilities; a shorter
               // array or other element types throw here. Null entries are skipped.
-              object[] twodArray = (object[])obj;
+              object[] channelEntry = (object[])obj;
 
-              if (twodArray != null)
+              if (channelEntry != null)
               {
-                LINChannelIdentity CANIdentity = new LINChannelIdentity();
-                CANIdentity.VendorName = (string)twodArray[0];
-                CANIdentity.InterfaceName = (string)twodArray[1];
-                CANIdentity.InterfaceSerialNumber = (string)twodArray[2];
-                CANIdentity.ChannelIdentifier = (string)twodArray[3];
+                LINChannelIdentity channelIdentity = new LINChannelIdentity();
+                channelIdentity.VendorName = (string)channelEntry[0];
+                channelIdentity.InterfaceName = (string)channelEntry[1];
+                channelIdentity.InterfaceSerialNumber = (string)channelEntry[2];
+                channelIdentity.ChannelIdentifier = (string)channelEntry[3];
                 // Capabilities must arrive as a boxed uint; a boxed int of the same value fails
                 // this unboxing cast.
-                CANIdentity.ChannelCapabilities = (uint)twodArray[4];
-                availableChannels.Add(CANIdentity);
+                channelIdentity.ChannelCapabilities = (uint)channelEntry[4];
+                availableChannels.Add(channelIdentity);
               }
             }
           }

@@ -438,16 +438,16 @@ namespace torneTec.PlatformObjects.LIN
         /// reads the frame checksum type
         /// </summary>
         /// <param name="frameID">ID</param>
-        /// <param name="deviceConnected">true if device is connected</param>
+        /// <param name="forConnect">true to read the "__ForConnect" variant, as while disconnected</param>
         /// <param name="checksumType">checksum type read</param>
         /// <returns>true if successful</returns>
-        public bool ReadChecksumType(int frameID, bool deviceConnected, out LINChecksumType checksumType)
+        public bool ReadChecksumType(int frameID, bool forConnect, out LINChecksumType checksumType)
         {
             checksumType = LINChecksumType.Automatic;
 
             // get value
             string propName = string.Format("{0}{1}", DevPropFrameChecksumTypePrefix, frameID);
-            if (deviceConnected)
+            if (forConnect)
             {
                 propName += DevPropExtensionForConnect;
             }
@@ -506,12 +506,12 @@ namespace torneTec.PlatformObjects.LIN
         /// <returns>true if successful</returns>
         public bool ReadUsedFrameIDsInformation(ref PmLINChecksumConfiguration checksumConfiguration)
         {
-            bool deviceConnected = false;
+            bool forConnect = false;
             // The suffix flag is set while disconnected, the same rule ReadBaudRate and
             // ReadProtocolVersion apply.
             if (platform.ConnectionState == ConnectionState.Disconnected)
             {
-                deviceConnected = true;
+                forConnect = true;
             }
             ulong allUsedFrameIDs;
             bool success = ReadUsedFrameIDs(out allUsedFrameIDs);
@@ -528,7 +528,7 @@ namespace torneTec.PlatformObjects.LIN
                         if (success)
                         {
                             LINChecksumType checksumType;
-                            success = ReadChecksumType(frameID, deviceConnected, out checksumType);
+                            success = ReadChecksumType(frameID, forConnect, out checksumType);
 
                             // A failed checksum read stops the loop and returns false. Frames
                             // already handled in this pass keep their updated values.

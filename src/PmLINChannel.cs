@@ -161,9 +161,7 @@ namespace torneTec.PlatformObjects.LIN
 
             selectedChannel.AutomaticAssignment = false;
             selectedChannel.OfflineConfiguration = false;
-            // The vendor object is cast to the base vendor type. A vendor of any other type throws
-            // InvalidCastException here, before anything is written.
-            selectedChannel.Channel.VendorName = ((Controls.InterfaceSelectionControl.BaseImplementation.InterfaceSelectionVendor)this.@interface.GetVendor()).Name;
+            selectedChannel.Channel.VendorName = this.@interface.GetVendor().Name;
             selectedChannel.Channel.InterfaceName = this.@interface.Name;
             selectedChannel.Channel.ChannelIdentifier = this.channelIdentifier;
             selectedChannel.Channel.InterfaceSerialNumber = this.@interface.SerialNumber;
@@ -223,7 +221,7 @@ namespace torneTec.PlatformObjects.LIN
                 }
                 else
                 {
-                    using (var flag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return this.ControllerIdentifier;
                     }
@@ -251,7 +249,7 @@ namespace torneTec.PlatformObjects.LIN
                 }
                 else
                 {
-                    using (var flag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return this.ControllerIndex;
                     }
@@ -279,7 +277,7 @@ namespace torneTec.PlatformObjects.LIN
                 }
                 else
                 {
-                    using (var flag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return this.Interface;
                     }
@@ -305,7 +303,7 @@ namespace torneTec.PlatformObjects.LIN
             }
             else
             {
-                using (var flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     // The AppDomain entry must be exactly [bool false, string message] to block
                     // the call. Any other shape, or a null message, lets the selection go ahead.

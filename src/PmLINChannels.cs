@@ -273,7 +273,7 @@ namespace torneTec.PlatformObjects.LIN
                     // The AutomationFlag stays set for the duration of the read, so anything that
                     // checks AutomationFlag.IsAutomated during this call treats it as an
                     // automation request.
-                    using (var flag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return this.Count;
                     }
@@ -300,7 +300,7 @@ namespace torneTec.PlatformObjects.LIN
             }
             else
             {
-                using (var flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     // The enumerator is created while the flag is set, but it is iterated only
                     // after the using block has already cleared the flag.
@@ -333,7 +333,7 @@ namespace torneTec.PlatformObjects.LIN
             }
             else
             {
-                using (var flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     // Despite the interface summary, a name is not looked up here. A non-numeric
                     // string throws, because Item converts its argument to an int.

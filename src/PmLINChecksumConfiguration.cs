@@ -57,7 +57,7 @@ namespace torneTec.PlatformObjects.LIN
                 }
                 else
                 {
-                    using (var flag = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         return this.Count;
                     }
@@ -86,7 +86,7 @@ namespace torneTec.PlatformObjects.LIN
             }
             else
             {
-                using (var flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.Contains(FrameName);
                 }
@@ -112,7 +112,7 @@ namespace torneTec.PlatformObjects.LIN
             }
             else
             {
-                using (var flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.GetEnumerator();
                 }
@@ -141,7 +141,7 @@ namespace torneTec.PlatformObjects.LIN
             }
             else
             {
-                using (var flag = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     return this.Item(Index);
                 }

@@ -240,7 +240,7 @@ namespace torneTec.PlatformObjects.LIN
 
                 if (GetIndexByName(sIndex, ref arrayIndex) == true)
                 {
-                    return (PmLINInterfaceVendor)vendorCollection[arrayIndex];
+                    return vendorCollection[arrayIndex];
                 }
                 else
                 {
@@ -264,7 +264,7 @@ namespace torneTec.PlatformObjects.LIN
                 // Out-of-range numeric indices throw ArgumentException instead of clamping.
                 if ((0 <= intIndex) && (vendorCollection.Count > intIndex))
                 {
-                    return (PmLINInterfaceVendor)vendorCollection[intIndex];
+                    return vendorCollection[intIndex];
                 }
                 else
                 {

@@ -247,7 +247,7 @@ namespace torneTec.PlatformObjects.LIN
 
                 if (GetIndexBySN(sIndex, ref arrayIndex) == true)
                 {
-                    return (PmLINInterface)interfaceCollection[arrayIndex];
+                    return interfaceCollection[arrayIndex];
                 }
                 else
                 {
@@ -275,7 +275,7 @@ namespace torneTec.PlatformObjects.LIN
                 // appends.
                 if ((0 <= intIndex) && (interfaceCollection.Count > intIndex))
                 {
-                    return (PmLINInterface)interfaceCollection[intIndex];
+                    return interfaceCollection[intIndex];
                 }
                 else
                 {

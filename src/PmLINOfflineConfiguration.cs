@@ -350,7 +350,7 @@ namespace torneTec.PlatformObjects.LIN
             // rebuild this object. The user identifier is stored in the serial-number slot and the
             // interface name is left empty.
             selectedChannelIdentity.OfflineConfiguration = true;
-            selectedChannelIdentity.Channel.VendorName = ((InterfaceSelectionVendor)vendor).Name;
+            selectedChannelIdentity.Channel.VendorName = vendor.Name;
             selectedChannelIdentity.Channel.InterfaceName = String.Empty;
             selectedChannelIdentity.Channel.ChannelIdentifier = localChannelIdentifier;
             selectedChannelIdentity.Channel.InterfaceSerialNumber = localUserIdentifier;

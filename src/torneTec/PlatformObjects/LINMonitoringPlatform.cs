@@ -186,8 +186,7 @@ namespace torneTec.PlatformObjects
         {
             // This always returns an empty string, so the property-change handlers below never
             // update an XGrid property.
-            string devicePropertyNameInternal = string.Empty;
-            return devicePropertyNameInternal;
+            return string.Empty;
         }
 
         /// <summary>

@@ -103,7 +103,7 @@ namespace torneTec.PlatformObjects.LIN
         #endregion
 
 
-        /// <summary>inheritdoc /></summary>
+        /// <inheritdoc />
         int IPmLINSettings.BaudRate
         {
             get
@@ -139,7 +139,7 @@ namespace torneTec.PlatformObjects.LIN
             }
         }
 
-        /// <summary>inheritdoc /></summary>
+        /// <inheritdoc />
         IPmLINChecksumConfiguration IPmLINSettings.ChecksumCalculation
         {
             get
@@ -155,7 +155,7 @@ namespace torneTec.PlatformObjects.LIN
             }
         }
 
-        /// <summary>inheritdoc /></summary>
+        /// <inheritdoc />
         LINProtocolVersion IPmLINSettings.ProtocolVersion
         {
             get
